@@ -1,6 +1,5 @@
 using EPiServer;
 using EPiServer.Core;
-using EPiServer.Framework.DataAnnotations;
 using EPiServer.Globalization;
 using EPiServer.ServiceLocation;
 using EPiServer.Shell.ViewComposition;
