@@ -33,9 +33,8 @@ namespace Telrebex
                     if (RouteTable.Routes[i] is Route) 
                     {
                         Route currentRoute = (Route)RouteTable.Routes[i];
-                        // String.Equals here is ordinal and case-sensitive, so only routes whose
-                        // Url matches one of these strings exactly are removed.
-                        if (currentRoute.Url.Equals("WttSettings/Get") || currentRoute.Url.Equals("WttSettings/Post") || currentRoute.Url.Equals("WttContent/Post") || currentRoute.Url.Equals("WttContent/SaveSettings") || currentRoute.Url.Equals("WttContent/SaveSuggestions"))
+                        // Routing matches URLs without regard to case, and so does this check.
+                        if (currentRoute.Url.Equals("WttSettings/Get", StringComparison.OrdinalIgnoreCase) || currentRoute.Url.Equals("WttSettings/Post", StringComparison.OrdinalIgnoreCase) || currentRoute.Url.Equals("WttContent/Post", StringComparison.OrdinalIgnoreCase) || currentRoute.Url.Equals("WttContent/SaveSettings", StringComparison.OrdinalIgnoreCase) || currentRoute.Url.Equals("WttContent/SaveSuggestions", StringComparison.OrdinalIgnoreCase))
                         {
                             routestoRemove.Add(currentRoute);
 
@@ -49,14 +48,13 @@ namespace Telrebex
                     RouteTable.Routes.Remove(route);
                 }
 
-                // MapRoute throws if a route with the same name is already registered. The empty
-                // catch swallows that, so the remaining routes after the failing one go unmapped
-                // without any error.
-                RouteTable.Routes.MapRoute("WTTSettings/Get", "WTTSettings/Get", new { controller = "WTTSettings", action = "Get" });
-                RouteTable.Routes.MapRoute("WTTSettings/Post", "WTTSettings/Post", new { controller = "WTTSettings", action = "Post" });
-                RouteTable.Routes.MapRoute("WTTContent/Post", "WTTContent/Post", new { controller = "WTTContent", action = "Post" });
-                RouteTable.Routes.MapRoute("WTTContent/SaveSettings", "WTTContent/SaveSettings", new { controller = "WTTContent", action = "SaveSettings" });
-                RouteTable.Routes.MapRoute("WTTContent/SaveSuggestions", "WTTContent/SaveSuggestions", new { controller = "WTTContent", action = "SaveSuggestions" });
+                // MapRoute throws if a route with the same name is already registered, so a name
+                // that is taken is left to its owner and the others are still mapped.
+                if (RouteTable.Routes["WTTSettings/Get"] == null) RouteTable.Routes.MapRoute("WTTSettings/Get", "WTTSettings/Get", new { controller = "WTTSettings", action = "Get" });
+                if (RouteTable.Routes["WTTSettings/Post"] == null) RouteTable.Routes.MapRoute("WTTSettings/Post", "WTTSettings/Post", new { controller = "WTTSettings", action = "Post" });
+                if (RouteTable.Routes["WTTContent/Post"] == null) RouteTable.Routes.MapRoute("WTTContent/Post", "WTTContent/Post", new { controller = "WTTContent", action = "Post" });
+                if (RouteTable.Routes["WTTContent/SaveSettings"] == null) RouteTable.Routes.MapRoute("WTTContent/SaveSettings", "WTTContent/SaveSettings", new { controller = "WTTContent", action = "SaveSettings" });
+                if (RouteTable.Routes["WTTContent/SaveSuggestions"] == null) RouteTable.Routes.MapRoute("WTTContent/SaveSuggestions", "WTTContent/SaveSuggestions", new { controller = "WTTContent", action = "SaveSuggestions" });
 
             }
             catch

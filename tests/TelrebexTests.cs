@@ -115,6 +115,22 @@ namespace Telrebex.Tests
         }
 
         [Fact]
+        public void PackageInitializerReplacesStaleRoutesAndLeavesTakenNames()
+        {
+            RouteTable.Routes.Clear();
+            var stale = new Route("wttsettings/get", new MvcRouteHandler());
+            RouteTable.Routes.Add(stale);
+            var owner = RouteTable.Routes.MapRoute("WTTContent/Post", "EPiServer/Telrebex/WTTContent/Post");
+
+            new TelrebexPackageInitializer().Initialize(null);
+
+            Assert.DoesNotContain(stale, RouteTable.Routes);
+            foreach (var name in new[] { "WTTSettings/Get", "WTTSettings/Post", "WTTContent/SaveSettings", "WTTContent/SaveSuggestions" })
+                Assert.Equal(name, ((Route)RouteTable.Routes[name]).Url);
+            Assert.Same(owner, RouteTable.Routes["WTTContent/Post"]);
+        }
+
+        [Fact]
         public void ScriptSerializationWritesCamelCaseNamesWithoutQuotes()
         {
             Assert.Equal("{siteUrl:\"/s\",previewUrl:null,rootPath:null,docTypesTemplates:null,contentSettings:null}",
