@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Specialized;
-using System.Web.Configuration;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
@@ -8,6 +7,7 @@ using System.Security.Principal;
 using System.Text;
 using System.Threading;
 using System.Web;
+using System.Web.Configuration;
 using System.Web.Mvc;
 using System.Web.Routing;
 using EPiServer;
