@@ -59,6 +59,9 @@ namespace Telrebex.Tests
             var sv = new DdsFactory().GetContentSetting(8, "sv");
             Assert.Equal("k-sv", sv.Keywords);
             Assert.Null(sv.JobTitleData);
+
+            foreach (var failed in new[] { controller.Post(null), controller.SaveJobSettings(null), controller.SaveSettings(null), controller.SaveSuggestions(null) })
+                Assert.False((bool)failed.Data.GetType().GetProperty("Success").GetValue(failed.Data));
         }
 
         [Fact]

@@ -41,7 +41,7 @@ namespace Telrebex.Controllers
             }
             catch (Exception ex)
             {
-                return Json(new { Success = true, Error = ex.Message });
+                return Json(new { Success = false, Error = ex.Message });
             }
         }
 
@@ -67,7 +67,7 @@ namespace Telrebex.Controllers
             }
             catch (Exception ex)
             {
-                return Json(new { Success = true, Error = ex.Message });
+                return Json(new { Success = false, Error = ex.Message });
             }
         }
 
@@ -93,7 +93,7 @@ namespace Telrebex.Controllers
             }
             catch (Exception ex)
             {
-                return Json(new { Success = true, Error = ex.Message });
+                return Json(new { Success = false, Error = ex.Message });
             }
         }
 
@@ -119,7 +119,7 @@ namespace Telrebex.Controllers
             }
             catch (Exception ex)
             {
-                return Json(new { Success = true, Error = ex.Message });
+                return Json(new { Success = false, Error = ex.Message });
             }
         }
     }

@@ -51,7 +51,7 @@ namespace Telrebex.Controllers
             }
             catch (Exception ex)
             {
-                return Json(new { Success = true, Error = ex.Message });
+                return Json(new { Success = false, Error = ex.Message });
             }
         }
     }
