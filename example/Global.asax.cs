@@ -15,10 +15,10 @@ using EPiServer.Core;
 using EPiServer.Framework.Initialization;
 using EPiServer.PlugIn;
 using EPiServer.ServiceLocation;
-using EPiServer.Shell;
 using EPiServer.Shell.ViewComposition;
 using EPiServer.Web;
 using Telrebex.Controllers;
+using Telrebex.Data;
 
 namespace Example
 {
@@ -39,7 +39,7 @@ namespace Example
 
             var adminUrl = typeof(MainController).GetCustomAttribute<GuiPlugInAttribute>().Url.TrimStart('~', '/');
             RouteTable.Routes.MapRoute("Telrebex admin", adminUrl, new { controller = "Main", action = "Index" });
-            var componentUrl = Paths.ProtectedRootPath.TrimStart('/') + "Telrebex/" + typeof(TMComponentController).GetCustomAttribute<IFrameComponentAttribute>().Url;
+            var componentUrl = ControllerHelpers.GetProtRootPath.TrimStart('/') + "/" + typeof(TMComponentController).GetCustomAttribute<IFrameComponentAttribute>().Url;
             RouteTable.Routes.MapRoute("Telrebex component", componentUrl, new { controller = "TMComponent", action = "Index" });
 
             var forms = ValueProviderFactories.Factories.OfType<FormValueProviderFactory>().Single();
