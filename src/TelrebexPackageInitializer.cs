@@ -1,5 +1,5 @@
 using EPiServer.Framework;
-using EPiServer.Framework.Initialization; using EPiServer.Shell;
+using EPiServer.Framework.Initialization;
 using EPiServer.Packaging;
 using System;
 using System.Collections.Generic;
@@ -21,9 +21,6 @@ namespace Telrebex
 
             try
             {
-                string str1 = Paths.ProtectedRootPath + "Telrebex/Controllers/";
-                str1 = str1.Remove(0, 1);
-
                 //Fix error The provided URL string 'WttSettings/Get' in route 'Mcl/WTTSettings/Get' matches an existing route. Choose a different URL to avoid the conflict.
                 List<Route> routestoRemove = new List<Route>();
                 for (int i = 0; i < RouteTable.Routes.Count; i++)
