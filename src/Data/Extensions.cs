@@ -22,11 +22,7 @@ namespace Telrebex.Data
                     jsonTextWriter.QuoteName = false;
                     serializer.Serialize(jsonTextWriter, value);
 
-                    HtmlString retVal;
-
-                    retVal = new HtmlString(stringWriter.ToString());
-
-                    return retVal;
+                    return new HtmlString(stringWriter.ToString());
                 }
             }
         }
